@@ -1,0 +1,168 @@
+using UnityEngine;
+using System.Collections;
+
+namespace midafen.braneria.ClimberGame
+{
+/// <summary>
+/// Invisible box trigger that picks a music or SFX snapshot when the player enters or leaves it;
+/// the switch is applied by a polling coroutine, not in the trigger callback.
+/// </summary>
+public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
+{
+    public enum SoundType
+    {
+        Music,
+        SFX
+    }
+
+    public SoundType soundType;
+
+    /// <summary>
+    /// INVALID means "no change" for that edge; SwitchHelper leaves the pending type as it was.
+    /// </summary>
+    public MusicSnapshotsController.MusicType musicTypeOnEnter = MusicSnapshotsController.MusicType.INVALID;
+    public MusicSnapshotsController.MusicType musicTypeOnExit = MusicSnapshotsController.MusicType.INVALID;
+    public ClimberGame.SFXSnapshotsController.SFXSnapshotType sfxMixerOnEnter = ClimberGame.SFXSnapshotsController.SFXSnapshotType.INVALID;
+    public ClimberGame.SFXSnapshotsController.SFXSnapshotType sfxMixerOnExit = ClimberGame.SFXSnapshotsController.SFXSnapshotType.INVALID;
+
+    private MusicSnapshotsController.MusicType _nextMusicType;
+    private ClimberGame.SFXSnapshotsController.SFXSnapshotType _nextSFXType;
+
+    private ClimberController _climber;
+    private bool _suspended;
+    BoxCollider _boxCollider;
+
+    /// <summary>
+    /// A pending change must last this long before it is applied. It only accumulates within one
+    /// poll, because _cumTime is reset at the end of every loop pass.
+    /// </summary>
+    private float _switchDump = 0.3f;
+    /// <summary>
+    /// Poll interval in seconds for the switch coroutines.
+    /// </summary>
+    private float _switchPoll = 0.1f;
+
+    // Use this for initialization
+    void Start () {
+        // Start needs a BoxCollider, a MeshRenderer and a GameController-tagged object holding
+        // ClimberPoserAccessor, or it throws.
+        _boxCollider = GetComponent<BoxCollider>();
+
+        GameObject gameController = GameObject.FindGameObjectWithTag(ClimberGameTags.GAME_CONTROLLER);
+        ClimberPoser poser = gameController.GetComponent<ClimberPoserAccessor>().poser;
+        _climber = poser.climber;
+
+        // hide the meshRendering at runtime
+        GetComponent<MeshRenderer>().enabled = false;
+
+        // The pending type begins at the exit value, so the coroutine's first baseline is "outside
+        // the zone".
+        _nextMusicType = musicTypeOnExit;
+        _nextSFXType = sfxMixerOnExit;
+
+        if (soundType == SoundType.Music)
+            StartCoroutine(SlowMusicSwitchHelperCoroutine());
+        else
+            StartCoroutine(SlowSFXSwitchHelperCoroutine());
+    }
+
+    /// <summary>
+    /// Suspending drops any pending enter value and disables the collider, so no trigger events
+    /// arrive until resumed.
+    /// </summary>
+    public void Suspend(bool b)
+    {
+        _suspended = b;
+
+        if (_suspended)
+        {
+            _nextMusicType = musicTypeOnExit;
+            _nextSFXType = sfxMixerOnExit;
+            _boxCollider.enabled = false;
+        }
+        else
+        {
+            _boxCollider.enabled = true;
+        }
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        SwitchHelper(other, true);
+    }
+
+    private void OnTriggerExit(Collider other)
+    {
+        SwitchHelper(other, false);
+    }
+
+    private void SwitchHelper(Collider other, bool enter)
+    {
+        // Ignores non-player colliders, and freezes the mix once the game is complete or the
+        // climber has fallen.
+        if (!_suspended && other.CompareTag(ClimberGameTags.PLAYER)
+            && !_climber.IsGameComplete && !_climber.IsFallen)
+        {
+            if (soundType == SoundType.Music)
+            {
+                MusicSnapshotsController.MusicType typeNext = (enter) ? musicTypeOnEnter : musicTypeOnExit;
+                if (typeNext != MusicSnapshotsController.MusicType.INVALID) _nextMusicType = typeNext;
+            }
+            else if (soundType == SoundType.SFX)
+            {
+                ClimberGame.SFXSnapshotsController.SFXSnapshotType typeNext = (enter) ? sfxMixerOnEnter : sfxMixerOnExit;
+                if (typeNext != ClimberGame.SFXSnapshotsController.SFXSnapshotType.INVALID) _nextSFXType = typeNext;
+            }
+        }
+    }
+
+    IEnumerator SlowMusicSwitchHelperCoroutine()
+    {
+        float _cumTime = 0f;
+        MusicSnapshotsController.MusicType prevType = _nextMusicType;
+
+        for (;;)
+        {
+            yield return new WaitForSeconds(_switchPoll);
+
+            if (prevType != _nextMusicType)
+            {
+                // Adds one frame's deltaTime per 0.1 s poll, so at 60 fps about 0.017 is added; it
+                // only reaches 0.3 if a single frame is that long.
+                _cumTime += Time.deltaTime;
+                if (_cumTime < _switchDump) continue; //await dumping time to switch
+
+                MusicSnapshotsController.ChooseMusic(_nextMusicType);
+                prevType = _nextMusicType;
+                _cumTime = 0f;
+            }
+
+            // Runs after both branches, including after a switch is applied.
+            _cumTime = 0f;
+        }
+    }
+
+    IEnumerator SlowSFXSwitchHelperCoroutine()
+    {
+        float _cumTime = 0f;
+        ClimberGame.SFXSnapshotsController.SFXSnapshotType prevType = _nextSFXType;
+
+        for (;;)
+        {
+            yield return new WaitForSeconds(_switchPoll);
+
+            if (prevType != _nextSFXType)
+            {
+                _cumTime += Time.deltaTime;
+                if (_cumTime < _switchDump) continue; //await dumping time to switch
+
+                ClimberGame.SFXSnapshotsController.ChooseSFXLoop(_nextSFXType);
+                prevType = _nextSFXType;
+                _cumTime = 0f;
+            }
+
+            _cumTime = 0f;
+        }
+    }
+}
+}
