@@ -95,10 +95,10 @@ namespace midafen.braneria.ClimberGame
 
 	public class FootEffector : AttachingEffector{
 	
-		public FootEffector(IKEffector ikeffector, GameObject bodyPart, Transform interactionPoint, int mask) 
-			: base(ikeffector, bodyPart, interactionPoint, mask) {
+		public FootEffector(IKEffector effector, GameObject foot, Transform attachment, int slicedIndex) 
+			: base(effector, foot, attachment, slicedIndex) {
 
-			bodyPartMask = mask;
+			bodyPartMask = slicedIndex;
 		}
 	
 	}
@@ -124,11 +124,11 @@ namespace midafen.braneria.ClimberGame
 		public float clavicleRollVerticalDeltaMin = -18f;
 		public float clavicleRollVerticalDeltaMax = 30f;
 
-		public HandEffector(IKEffector ikeffector, GameObject bodyPart, Transform interactionPoint, GameObject clavicleBone, int mask) 
-				: base(ikeffector, bodyPart, interactionPoint, mask) {
+		public HandEffector(IKEffector effector, GameObject hand, Transform attachment, GameObject shoulder, int slicedIndex) 
+				: base(effector, hand, attachment, slicedIndex) {
 			
-			this.clavicleBone = clavicleBone;
-			bodyPartMask = mask;
+			this.clavicleBone = shoulder;
+			bodyPartMask = slicedIndex;
 			clavicleOrigLocalRot = new Quaternion(clavicleBone.transform.localRotation.x, 
 			                                      clavicleBone.transform.localRotation.y, 
 			                                      clavicleBone.transform.localRotation.z, 
@@ -200,10 +200,10 @@ namespace midafen.braneria.ClimberGame
 
 	public class HipEffector : AttachingEffector {
 
-		public HipEffector(IKEffector ikeffector, GameObject bodyPart, Transform interactionPoint, int mask) 
-			: base(ikeffector, bodyPart, interactionPoint, mask) {
+		public HipEffector(IKEffector effector, GameObject hip, Transform attachment, int slicedIndex) 
+			: base(effector, hip, attachment, slicedIndex) {
 
-			bodyPartMask = mask;
+			bodyPartMask = slicedIndex;
 		}
 	}
 }

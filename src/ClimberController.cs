@@ -638,11 +638,11 @@ namespace midafen.braneria.ClimberGame
 
             _poser.SetUp
                  (
-                        initialHipRotation       :hipBone.transform.localRotation,
-                        initialLeftThighRotation :leftThighBone.transform.localRotation,
-                        initialRightThighRotation:rightThighBone.transform.localRotation,
-                        initialLeftShinRotation  :leftShinBone.transform.localRotation,
-                        initialRightShinRotation :rightShinBone.transform.localRotation
+                        hipLocalRot              :hipBone.transform.localRotation,
+                        leftThighLocalRot        :leftThighBone.transform.localRotation,
+                        rightThighLocalRot       :rightThighBone.transform.localRotation,
+                        leftShinLocalRot         :leftShinBone.transform.localRotation,
+                        rightShinLocalRot        :rightShinBone.transform.localRotation
                  );  
 
             ///////////////////////////////////////////////////////////////

@@ -119,7 +119,7 @@ namespace midafen.braneria.ClimberGame
 		/// The default is used only when no object has the tag; a tagged object without T gives
 		/// GetComponent's result, not the default.
 		/// </summary>
-		public static T GetComponentByTag<T>(string tag, T defaultVal)
+		public static T GetComponentByTag<T>(string tag, T defaultVal = default(T))
 		{
 			var gmo = GameObject.FindGameObjectWithTag(tag);
 			return (gmo != null) ? gmo.GetComponent<T>() : defaultVal;

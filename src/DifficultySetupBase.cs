@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using FullInspector;
 using UnityEngine;
 
 namespace midafen.braneria.ClimberGame

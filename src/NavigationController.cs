@@ -4,7 +4,6 @@ using midafen.braneria.Common;
 using MadLevelManager;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 
 namespace midafen.braneria.ClimberGame
 {
