@@ -39,6 +39,7 @@ namespace UnityEngine
         internal object wait;        // what it waits on; a Coroutine resumes it when that finishes
         internal double until;       // scaled time for WaitForSeconds
         internal int frame;          // frame of the last yield
+        internal long seq;           // order of the last yield: coroutines resume in the order they yielded
         internal bool done;
         internal List<Coroutine> waiters;
     }
@@ -283,6 +284,7 @@ namespace UnityEngine
                 else if (y is WaitForSeconds ws) c.until = Time.t + ws.seconds;
                 c.wait = y;
                 c.frame = Time.frameCount;
+                c.seq = ++yieldSeq;
                 return;
             }
         }
@@ -300,12 +302,14 @@ namespace UnityEngine
             foreach (var c in coroutines.ToArray()) if (ReferenceEquals(c.owner, b)) Kill(c);
         }
 
+        static long yieldSeq;
+
         static void Resume(bool endOfFrame)
         {
-            int n = coroutines.Count;
-            for (int i = 0; i < n; i++)
+            var list = coroutines.GetRange(0, coroutines.Count);
+            list.Sort((a, b) => a.seq.CompareTo(b.seq));
+            foreach (var c in list)
             {
-                var c = coroutines[i];
                 if (c.done || c.wait is Coroutine || (c.wait is WaitForEndOfFrame) != endOfFrame) continue;
                 if (!endOfFrame && (c.frame >= Time.frameCount || (c.wait is WaitForSeconds && Time.t < c.until))) continue;
                 c.wait = null;

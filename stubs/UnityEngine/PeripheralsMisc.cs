@@ -1,4 +1,4 @@
-// Stand-in for the engine: ParticleSystem, textures, the analytics service, and the social-platforms namespace.
+// Stand-in for the engine: ParticleSystem, textures and the analytics service.
 using System.Collections.Generic;
 using System.Linq;
 
