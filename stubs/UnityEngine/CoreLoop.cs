@@ -96,6 +96,7 @@ namespace UnityEngine
                 Physics.InternalStep(fdt);
                 Time.deltaTime = scaled;
             }
+            UnityEngine.EventSystems.EventSystem.InternalDispatch();
             Phase("Update");
             Resume(false);
             Animator.InternalUpdateAll(Time.deltaTime);

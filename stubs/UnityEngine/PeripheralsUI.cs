@@ -53,11 +53,18 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        // Host: what the event system does after its raycast hit `target`: pointer down, then click.
-        // Each event goes to the first object from target up its parents that has a handler for it,
-        // and there to every handler component that is active and enabled.
-        public static void HostClick(GameObject target)
+        static GameObject _pending;
+
+        // Host: the event system's raycast hit `target`; the loop delivers it in the next frame,
+        // after Start and before Update, as the event system's own Update does.
+        public static void HostClick(GameObject target) { _pending = target; }
+
+        // Pointer down, then click. Each event goes to the first object from target up its parents
+        // that has a handler for it, and there to every handler component that is active and enabled.
+        public static void InternalDispatch()
         {
+            var target = _pending;
+            _pending = null;
             if (target == null) return;
             var data = new PointerEventData(null) { position = Input.mousePosition };
             Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
