@@ -34,7 +34,6 @@ namespace UnityEngine
         internal string _name;
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
-        public bool IsName(string name) => _name == name;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

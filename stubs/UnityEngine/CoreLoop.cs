@@ -19,7 +19,6 @@ namespace UnityEngine
             foreach (var c in EngineLoop.coroutines)
                 if (ReferenceEquals(c.owner, this) && c.root == routine && !c.done) EngineLoop.Kill(c);
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && ReferenceEquals(routine.owner, this)) EngineLoop.Kill(routine); }
         public void StopAllCoroutines() => EngineLoop.StopAll(this);
     }
 
@@ -51,7 +50,7 @@ namespace UnityEngine
         public static float time => (float)t;
         public static float realtimeSinceStartup => (float)ut;
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; } = 0.02f;
         public static int frameCount { get; internal set; }
     }
 
@@ -65,13 +64,8 @@ namespace UnityEngine
         static double fixedAcc;
         static bool building;
 
-        /// <summary>While true (the scene builder runs), new objects get no Awake; setting it back
-        /// to false wakes the active objects built meanwhile, in creation order.</summary>
-        public static bool HostBuilding
-        {
-            get => building;
-            set { bool was = building; building = value; if (was && !value) WakePending(); }
-        }
+        /// <summary>True while a scene is being built: new objects get no Awake until it ends.</summary>
+        public static bool HostBuilding => building;
 
         public static void RunFrame(float deltaTime)
         {

@@ -16,8 +16,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 750;
-        public static int height { get; set; } = 1334;
+        public static int width { get; } = 750;
+        public static int height { get; } = 1334;
     }
 
     public static class Debug

@@ -22,7 +22,6 @@ namespace UnityEngine
         [SerializeField] float m_Volume = 1f, m_Pitch = 1f, m_Pan;
         [field: SerializeField] public AudioClip clip { get; set; }
         [field: SerializeField] public bool loop { get; set; }
-        [field: SerializeField] public bool mute { get; set; }
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
         public float pitch { get => m_Pitch; set => m_Pitch = Mathf.Clamp(value, -3f, 3f); }
         public float panStereo { get => m_Pan; set => m_Pan = Mathf.Clamp(value, -1f, 1f); }

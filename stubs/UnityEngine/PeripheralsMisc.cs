@@ -12,7 +12,6 @@ namespace UnityEngine
         bool _playing;
 
         public bool isPlaying => _playing && gameObject.activeInHierarchy;
-        public bool isStopped => !isPlaying;
 
         public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) p._playing = true; }
         public void Stop(bool withChildren = true) { foreach (var p in Systems(withChildren)) p._playing = false; }
@@ -33,7 +32,6 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         public TextureFormat format { get; }
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width; this.height = height; format = textureFormat;

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> _calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => _calls.Add(call);
-        public void RemoveListener(UnityAction call) => _calls.RemoveAll(c => c == call);
         public void RemoveAllListeners() => _calls.Clear();
         public void Invoke() { foreach (var c in _calls.ToArray()) c(); }
     }
@@ -22,7 +21,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _calls.RemoveAll(c => c == call);
         public void RemoveAllListeners() => _calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in _calls.ToArray()) c(arg0); }
     }
@@ -188,7 +186,7 @@ namespace UnityEngine.UI
 
         // Not serialized: each clone gets its own (empty) event.
         ButtonClickedEvent _onClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get => _onClick; set => _onClick = value; }
+        public ButtonClickedEvent onClick => _onClick;
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -202,7 +200,7 @@ namespace UnityEngine.UI
 
         [SerializeField] bool m_IsOn;
         ToggleEvent _onValueChanged = new ToggleEvent();
-        public ToggleEvent onValueChanged { get => _onValueChanged; set => _onValueChanged = value; }
+        public ToggleEvent onValueChanged => _onValueChanged;
 
         // A new value calls the listeners (also while inactive), as the engine does.
         public bool isOn

@@ -50,7 +50,6 @@ namespace UnityEngine
     {
         Collider _collider;
         internal Collision(Collider other) { _collider = other; }
-        public Collider collider => _collider;
         public Rigidbody rigidbody => _collider.attachedRigidbody;
         // As in the engine: the other body's object when it has one, else the other collider's.
         public GameObject gameObject { get { Rigidbody rb = rigidbody; return rb != null ? rb.gameObject : _collider.gameObject; } }

@@ -17,7 +17,6 @@ namespace UnityEngine
             foreach (var kv in source._floats) _floats[kv.Key] = kv.Value;
         }
         public void SetFloat(string name, float value) => _floats[name] = value;
-        public float GetFloat(string name) => _floats.TryGetValue(name, out float v) ? v : 0f;
     }
 
     public class Renderer : Component

@@ -13,7 +13,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
         public static implicit operator int(ObscuredInt value) { return value._value; }
         public static ObscuredInt operator ++(ObscuredInt v) { return new ObscuredInt(v._value + 1); }
-        public static ObscuredInt operator --(ObscuredInt v) { return new ObscuredInt(v._value - 1); }
         public static bool operator ==(ObscuredInt a, ObscuredInt b) { return a._value == b._value; }
         public static bool operator !=(ObscuredInt a, ObscuredInt b) { return a._value != b._value; }
         public bool Equals(ObscuredInt other) { return _value == other._value; }
@@ -29,10 +28,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public ObscuredFloat(float value) { _value = value; }
         public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
         public static implicit operator float(ObscuredFloat value) { return value._value; }
-        public static ObscuredFloat operator ++(ObscuredFloat v) { return new ObscuredFloat(v._value + 1f); }
-        public static ObscuredFloat operator --(ObscuredFloat v) { return new ObscuredFloat(v._value - 1f); }
-        public static bool operator ==(ObscuredFloat a, ObscuredFloat b) { return a._value == b._value; }
-        public static bool operator !=(ObscuredFloat a, ObscuredFloat b) { return a._value != b._value; }
         public bool Equals(ObscuredFloat other) { return _value.Equals(other._value); }
         public override bool Equals(object obj) { return obj is ObscuredFloat o && Equals(o); }
         public override int GetHashCode() { return _value.GetHashCode(); }
