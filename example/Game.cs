@@ -124,7 +124,7 @@ namespace Example
                 var t = parent == null ? null : parent.transform.Find(name.Substring(slash + 1));
                 return t == null || (activeOnly && !t.gameObject.activeInHierarchy) ? null : t.gameObject;
             }
-            var names = new[] { name, name + "(Clone)", name + " (Clone)" };
+            var names = new[] { name, name + "(Clone)" };
             var all = UnityEngine.Object.HostAll<GameObject>().Where(x => names.Contains(x.name)).ToList();
             return all.FirstOrDefault(x => x.activeInHierarchy) ?? (activeOnly ? null : all.FirstOrDefault());
         }
