@@ -62,10 +62,8 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> msgCache = new Dictionary<(Type, string), MethodInfo>();
         static double fixedAcc;
-        static bool building;
-
-        /// <summary>True while a scene is being built: new objects get no Awake until it ends.</summary>
-        public static bool HostBuilding => building;
+        // True while a scene is being built: new objects get no Awake until it ends.
+        internal static bool building;
 
         public static void RunFrame(float deltaTime)
         {

@@ -237,7 +237,7 @@ namespace UnityEngine
                 if (!(c is MonoBehaviour b) || b.destroyed) continue;
                 if (on)
                 {
-                    if (EngineLoop.HostBuilding || !g.activeInHierarchy) continue;
+                    if (EngineLoop.building || !g.activeInHierarchy) continue;
                     EngineLoop.Wake(b);
                 }
                 else
@@ -256,7 +256,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return tr.GetType() == type ? tr : tr.ReplaceWith(type);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
-            if (c is MonoBehaviour b && activeInHierarchy && !EngineLoop.HostBuilding) EngineLoop.Wake(b);
+            if (c is MonoBehaviour b && activeInHierarchy && !EngineLoop.building) EngineLoop.Wake(b);
             return c;
         }
 
