@@ -215,7 +215,7 @@ namespace midafen.braneria.ClimberGame
                 }
                 else if ((_buttonSetting != null) && _buttonSetting.IsActive())
                 {
-                    SingletonMonoBehaviour<NavigationController>.SingletonAcrossScenesInstance.OnPauseButton();
+                    SingletonMonoBehaviour<NavigationController>.SingletonAcrossScenesInstance.OnSettingScreen();
                 }
             }
         }

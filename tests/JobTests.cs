@@ -157,7 +157,10 @@ namespace Tests
         [Fact] // 10
         public void PauseFreezesAndEscapeResumes()
         {
-            Do("level Game001", "wait 1");
+            Do("key Escape", "wait 1");
+            Assert.True(Active("buttonResume") && Active("toggleMusic"));
+            Assert.False(Active("buttonTryAgain") || Active("buttonBackToMenu"));
+            Do("key Escape", "wait 0.5", "level Game001", "wait 1");
             var hud = Obj("Canvas UI").GetComponent<CanvasGroup>();
             Assert.InRange(hud.alpha, 0.1f, 0.9f);
             Do("wait 4", "tap buttonPause", "wait 1");
