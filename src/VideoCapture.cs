@@ -86,9 +86,9 @@ namespace midafen.braneria.ClimberGame
 
         public static bool StopRecording()
         {
-            // The stop handler sets the flag again once the stop succeeds.
-            _showShareDialog = false;
             if (IsRecording()) {
+                // The stop handler sets the flag again once the stop succeeds.
+                _showShareDialog = false;
                 ISN_Singleton<ISN_ReplayKit>.Instance.StopRecording();
                 return true;
             }

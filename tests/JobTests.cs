@@ -242,7 +242,7 @@ namespace Tests
             Do("wait 0.3");
             Assert.NotEqual(rec, Obj("recIndicator").GetComponent<Image>().color);
             Do("orient LandscapeLeft");
-            Assert.DoesNotContain("share dialog", G.Execute("tap buttonPause") + G.Execute("wait 0.1"));
+            Assert.DoesNotContain("share dialog", G.Execute("tap buttonPause") + G.Execute("wait 1"));
             Assert.False(ISN_ReplayKit.Instance.IsRecording);
             Assert.Contains("share dialog", G.Execute("orient Portrait") + G.Execute("wait 0.1"));
         }
