@@ -124,6 +124,8 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
         for (;;)
         {
             yield return new WaitForSeconds(_switchPoll);
+            // A switch still pending when the climber falls or the game completes is dropped.
+            if (_climber.IsGameComplete || _climber.IsFallen) continue;
 
             if (prevType != _nextMusicType)
             {

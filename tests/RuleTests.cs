@@ -139,17 +139,18 @@ namespace Tests
         }
 
         [Fact]
-        public void ALockedMusicSwitchKeepsTheSnapshotUntilTheNextScene()
+        public void AZoneSwitchPendingWhenTheClimberFallsKeepsTheGameOverMusic()
         {
-            // Nothing in the game sets the lock, so the test sets it as a final switch would.
-            var lockField = typeof(MusicSnapshotsController).GetField("_lockMusicSwitch", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            Do("level Game001", "wait 1");
-            lockField.SetValue(null, true);
-            MusicSnapshotsController.ChooseMusic(MusicSnapshotsController.MusicType.CHASE);
-            Assert.Equal("IDLE", Snapshot("MusicMixer"));
-            Do("level Game002", "wait 1");
-            MusicSnapshotsController.ChooseMusic(MusicSnapshotsController.MusicType.CHASE);
+            Do("level Game001 0", "wait 1", "tap buttonPause", "wait 1");
+            ToggleSequence();
+            Do("tap buttonResume", "wait 0.5");
+            foreach (var hold in new[] { "HoldL1", "HoldR1", "HoldL2", "HoldR2", "HoldL3", "HoldR3" }) Grab(hold, true);
             Assert.Equal("CHASE", Snapshot("MusicMixer"));
+            Grab("HoldL4", true);
+            Do("wait 0.3", "debug " + EntryCode(), "option DieNow", "wait 0.5");
+            Assert.Equal("GAME_OVER", Snapshot("MusicMixer"));
+            Do("wait 3");
+            Assert.Equal("GAME_OVER", Snapshot("MusicMixer"));
         }
 
         [Fact]
