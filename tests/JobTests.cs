@@ -139,6 +139,7 @@ namespace Tests
             Restart();
             Assert.True(IsCompleted("Level001"));
             Assert.False(IsCompleted("Level002"));
+            Assert.Equal("Progress: Level001 unlocked; completed count 1", Do("show Progress"));
         }
 
         [Fact] // 9

@@ -128,7 +128,8 @@ namespace MadLevelManager
         {
             Load();
             int flags;
-            if (!_flags.TryGetValue(levelName, out flags)) flags = Locked;
+            // A level the profile doesn't hold yet starts locked, unless it is being marked completed.
+            if (!_flags.TryGetValue(levelName, out flags)) flags = (bit == Completed && on) ? 0 : Locked;
             Put(levelName, on ? flags | bit : flags & ~bit);
             if (_backend == null) return;
             var sb = new StringBuilder();
