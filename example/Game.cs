@@ -250,6 +250,7 @@ namespace Example
                 case Vector2 a: return "(" + Fmt(a.x) + ", " + Fmt(a.y) + ")";
                 case Bounds b: return "center " + Fmt(b.center) + " size " + Fmt(b.size);
                 case Quaternion q: return "euler" + Fmt(q.eulerAngles);
+                case UnityEngine.UI.ColorBlock cb: return "normal " + Fmt(cb.normalColor);
                 case Color c: return "RGBA(" + Fmt(c.r) + ", " + Fmt(c.g) + ", " + Fmt(c.b) + ", " + Fmt(c.a) + ")";
                 case ObscuredInt i: return ((int)i).ToString(Inv);
                 case ObscuredFloat f: return Fmt((float)f);
