@@ -352,15 +352,15 @@ namespace Example
             BuildZonesAndScenery(climber);
 
             // Two difficulty settings; the level's arguments pick one. DifficultySetupBase hides the
-            // children of every listed container and then activates the chosen setting's containers,
-            // so each setting lists the shared folder and its own object in it.
-            var specific = Obj("Level Specific");
-            var easy = Obj("EasyBonusFlag", specific, 0.6f, Base + 2.5f, 0.1f);
-            var hard = Obj("HardCrackedRock", specific, -0.6f, Base + 3.2f, 0.1f);
+            // children of every listed container and then shows those of the chosen setting's.
+            var easy = Obj("Easy Specific");
+            var hard = Obj("Hard Specific");
+            Obj("EasyBonusFlag", easy, 0.6f, Base + 2.5f, 0.1f);
+            Obj("HardCrackedRock", hard, -0.6f, Base + 3.2f, 0.1f);
             setup.gameLevelSettings = new[]
             {
-                Setting("Easy", new[] { specific, easy }, ClimberAnimationHandler.CLIMBER_ANIM_TYPE.CELEBRATE, 300f, 100, 3, 0),
-                Setting("Hard", new[] { specific, hard }, ClimberAnimationHandler.CLIMBER_ANIM_TYPE.IDLE, 60f, 50, 0, 100),
+                Setting("Easy", new[] { easy }, ClimberAnimationHandler.CLIMBER_ANIM_TYPE.CELEBRATE, 300f, 100, 3, 0),
+                Setting("Hard", new[] { hard }, ClimberAnimationHandler.CLIMBER_ANIM_TYPE.IDLE, 60f, 50, 0, 100),
             };
         }
 

@@ -144,7 +144,7 @@ namespace midafen.braneria.ClimberGame
 			_poser.climber.RightLegIkPosWeightLerpTo(1f, Time.deltaTime * 4.0f);
 			_poser.climber.RightLegIkRotWeightLerpTo(0f, Time.deltaTime * 4.0f);
 			
-			_poser.fbik.solver.IKPositionWeight += _poser.fbik.solver.IKPositionWeight + Time.deltaTime * 8f;
+			_poser.fbik.solver.IKPositionWeight += Time.deltaTime * 8f;
 		}
 
 		private IEnumerator LessFrequentUpdateCoroutine(float interval) {

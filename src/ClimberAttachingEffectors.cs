@@ -180,7 +180,7 @@ namespace midafen.braneria.ClimberGame
 			}
 			
 			if (diffX < 0f) {
-				float lerpWeight = Mathf.Min(1f, diffY / clavicleRollHorizontalLowerLim);
+				float lerpWeight = Mathf.Min(1f, diffX / clavicleRollHorizontalLowerLim);
 				deltaZ = Mathf.Lerp(0f, deltaX, lerpWeight);
 			} else {
 				float lerpWeight = Mathf.Min(1f, diffX / clavicleRollHorizontalUpperLim);

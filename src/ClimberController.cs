@@ -515,7 +515,7 @@ namespace midafen.braneria.ClimberGame
         }
         public void FBIKLerpTo(float target, float weight)
         {
-            _poser.fbik.solver.IKPositionWeight = Mathf.Lerp(_poser.fbik.solver.IKPositionWeight, 0.0f, weight); 
+            _poser.fbik.solver.IKPositionWeight = Mathf.Lerp(_poser.fbik.solver.IKPositionWeight, target, weight);
         }
         private void Awake()
         {
@@ -580,7 +580,7 @@ namespace midafen.braneria.ClimberGame
         {
             get
             {
-                if (_health == null)
+                if (_health == null && GameController != null)
                 {
                     _health = GameController.GetComponent<HealthManager>();
                 }

@@ -329,7 +329,7 @@ namespace midafen.braneria.ClimberGame
             }
         }
 
-        void OnDestory()
+        void OnDestroy()
         {
             DestoryStateMachine();
         }

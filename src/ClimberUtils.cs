@@ -96,7 +96,7 @@ namespace midafen.braneria.ClimberGame
 
 		public static float ScreenHeightInWorld(float z)
 		{
-			return ScreenTopRightInWorld(z).y - ScreenTopLeftInWorld(z).y;
+			return ScreenTopLeftInWorld(z).y - WorldPosByScreenXYWeight(0f, 0f, z).y;
 		}
 
 		/// <summary>

@@ -114,8 +114,9 @@ namespace midafen.braneria.ClimberGame
 			// additional deactivating objects. ex: BGM
 			ActivateObjects (setting.additionalDeactivateObjects, false);
 
-			// activate level specific container
+			// activate level specific container and the children that Awake deactivated
 			ActivateObjects (setting.levelSpecificContainers, true);
+			ActivateObjects (setting.levelSpecificContainers.SelectMany (c => c.transform.Cast<Transform> ()).Select (t => t.gameObject).ToArray (), true);
 
 			// additinal activating objects. ex: BGM
 			ActivateObjects (setting.additionalActivateObjects, true);

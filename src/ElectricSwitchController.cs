@@ -42,6 +42,9 @@ namespace midafen.braneria.ClimberGame
 
 		IEnumerator LeverDownCoroutine(bool backOn)
 		{
+			// The state is flipped as the motion starts, so a hand attaching mid-motion does not
+			// start a second move.
+			_upPosition = false;
 			// Starts the weight from how far the lever already travelled, so a half-moved lever
 			// finishes the remaining part.
 			float weight = (_leverUpPos.x - lever.transform.localPosition.x) / (_leverUpPos.x - _leverDownPos.x);
@@ -55,9 +58,6 @@ namespace midafen.braneria.ClimberGame
 					weight);
 				yield return null;
 			}
-			// The state is flipped only after the motion ends, so a hand attaching mid-motion does
-			// not start a second move.
-			_upPosition = false;
 		
 			// With restoreTime above zero the lever is sent back up after that many seconds.
 			if (backOn == true) {

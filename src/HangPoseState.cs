@@ -435,10 +435,14 @@ namespace midafen.braneria.ClimberGame
 					fbikEffector.positionWeight =  Mathf.Lerp(fbikEffector.positionWeight, 0f, weight*3.2f);
 					yield return null;
 				}
+				// The foot is back in its old place and holds nothing.
+				poser.UnsetTransitioningFlag(footEffector);
+				_holdsManager.ReleaseEffector(footEffector);
+				yield break;
 			}
 
 			
-			// Reached on both the completed and the aborted path.
+			// Reached on the completed path only.
 			poser.UnsetTransitioningFlag(footEffector);
 			poser.SetHoldingFlag(footEffector);
 			_holdsManager.AssociateEffectorToHold(footEffector, hold);

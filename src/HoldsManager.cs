@@ -228,9 +228,9 @@ namespace midafen.braneria.ClimberGame {
 		{
 			if (hold != null) {
 				AttachingEffector releasedEffector = null;
-				// A hold with both effectors gives up only its hand effector here; the foot
-				// effector stays linked.
-				if (hold.HandEffector != null) {
+				// A hold with both effectors gives up its foot effector when that one has already let
+				// go of it, else its hand effector; the other stays linked and keeps the hold in use.
+				if (hold.HandEffector != null && (hold.FootEffector == null || hold.FootEffector.hold == hold)) {
 					releasedEffector = hold.HandEffector;
 					hold.HandEffector = null;
 				} else if (hold.FootEffector != null) {
@@ -238,7 +238,9 @@ namespace midafen.braneria.ClimberGame {
 					hold.FootEffector = null;
 				}
 
-				_holdsInUse.Remove (hold);
+				if (hold.HandEffector == null && hold.FootEffector == null) {
+					_holdsInUse.Remove (hold);
+				}
 
 				ReleaseEffector (releasedEffector);
 			}

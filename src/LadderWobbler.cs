@@ -93,7 +93,7 @@ namespace midafen.braneria.ClimberGame
 			
 			// Sin() returns value in [-1, 1]
 			// Convert it to [0, 1]
-			var dt = (Mathf.Sin(Time.time * _currentSpeed * Mathf.PI * smooth) + 1)/smooth;
+			var dt = (Mathf.Sin(Time.time * _currentSpeed * Mathf.PI * smooth) + 1)/2f;
 
 			// wobbling
 			transform.eulerAngles = Vector3.Lerp (_leftAngle, _rightAngle, dt);

@@ -32,9 +32,12 @@ namespace Tests
             int start = HeightReadout();
             Grab("HoldL1");
             Assert.Same(Climber.leftHandEffector, Hold("HoldL1").HandEffector);
+            // The reach cut the first hang's foot step short: once back, that foot holds nothing.
+            Do("wait 1");
+            Assert.DoesNotContain(Object.FindObjectsOfType<HoldController>(), h => h.FootEffector != null);
+            WaitFor(() => Object.FindObjectsOfType<HoldController>().Any(h => h.FootEffector != null), 6);
             Grab("HoldR1");
             Assert.Same(Climber.rightHandEffector, Hold("HoldR1").HandEffector);
-            Assert.Contains(Object.FindObjectsOfType<HoldController>(), h => h.FootEffector != null);
             Grab("HoldL2", true); Grab("HoldR2", true);
             Assert.True(HeightReadout() > start);
             Do("wait 1");

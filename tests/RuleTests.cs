@@ -55,16 +55,61 @@ namespace Tests
             Assert.Same(Climber.leftHandEffector, Hold("HoldL1").HandEffector);
         }
 
+        // HandEffector.RollShoulder: a hold up and out to the side rolls the clavicle both ways.
+        [Fact]
+        public void TheShoulderRollsTowardAHoldAboveAndBesideIt()
+        {
+            Do("level Game001", "wait 1");
+            var hand = Climber.leftHandEffector;
+            var clavicle = Climber.leftClavicleBone.transform;
+            hand.ResetShoulder();
+            var rest = clavicle.localRotation;
+            hand.interactionPoint.position = clavicle.position + new Vector3(-0.3f, 0.3f, 0f);
+            hand.RollShoulder();
+            // Up and out by the full limits: the largest vertical and (left hand) horizontal roll, at 0.75.
+            var expected = rest * Quaternion.Lerp(Quaternion.identity, Quaternion.Euler(30f, -12f, -12f), 0.75f);
+            Assert.Equal(expected * Vector3.up, clavicle.localRotation * Vector3.up, new Near(0.01f));
+            Assert.Equal(expected * Vector3.forward, clavicle.localRotation * Vector3.forward, new Near(0.01f));
+        }
+
+        // HoldsManager.ReleaseEffector on a hold that a hand and a foot share.
+        [Fact]
+        public void ReleasingOneOfTwoEffectorsOnAHoldKeepsTheOtherOnIt()
+        {
+            Do("level Game001", "wait 1");
+            var holds = One<HoldsManager>();
+            var hold = Hold("FootL1");
+            var hand = Climber.leftHandEffector;
+            var foot = Climber.leftFootEffector;
+            holds.AssociateEffectorToHold(hand, hold);
+            holds.AssociateEffectorToHold(foot, hold);
+            holds.ReleaseEffector(foot);
+            Assert.Same(hand, hold.HandEffector);
+            Assert.Same(hold, hand.hold);
+            Assert.Null(hold.FootEffector);
+            Assert.Contains(hold, holds.HoldsInUse);
+            holds.AssociateEffectorToHold(foot, hold);
+            holds.ReleaseEffector(hand);
+            Assert.Same(foot, hold.FootEffector);
+            Assert.Null(hold.HandEffector);
+            Assert.Contains(hold, holds.HoldsInUse);
+            holds.ReleaseEffector(foot);
+            Assert.DoesNotContain(hold, holds.HoldsInUse);
+        }
+
         [Fact]
         public void OnceFallingThePoseStateMachineTakesNoOtherState()
         {
             Do("level Game001", "wait 1");
             var poser = Poser;
+            var machine = poser.StateMachine;
             Health.SetValue(0, true);
             Do("wait 1");
             Assert.True(poser.isRagdoll);
+            Assert.Null(poser.StateMachine); // the ragdoll's poser is destroyed and clears its machine
+            machine.Reach(Hold("HoldL1"));
             Do("tap HoldL1", "wait 1");
-            Assert.Equal(State.FALL, poser.StateMachine.NextStateUpdate);
+            Assert.Equal(State.FALL, machine.NextStateUpdate);
             Assert.Null(Hold("HoldL1").HandEffector);
         }
 
