@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine.Audio;
 using CodeStage.AntiCheat.ObscuredTypes;
 using midafen.braneria.Common;
@@ -286,12 +287,16 @@ namespace midafen.braneria.ClimberGame
         }
         #endregion
 
+        // The newest fade of each parameter; an older one still running stops at its next step.
+        readonly Dictionary<string, int> _volumeLerpTurns = new Dictionary<string, int>();
+
         IEnumerator VolumeLerpHelperCoroutine(AudioMixer mixer, string paramName, float startVol, float targetVol, float smooth)
         {
+            int turn = _volumeLerpTurns[paramName] = (_volumeLerpTurns.TryGetValue(paramName, out int last) ? last : 0) + 1;
             mixer.GetFloat(paramName, out startVol);
             float t0 = Time.realtimeSinceStartup, t1 = t0;
             float delta = 0, weight = 0;
-            while (weight < 1.0f)
+            while (weight < 1.0f && _volumeLerpTurns[paramName] == turn)
             {
                 t1 = Time.realtimeSinceStartup;
                 delta = t1 - t0;

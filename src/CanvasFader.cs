@@ -39,8 +39,8 @@ public class CanvasFader : MonoBehaviour
 	void SwitchVisibility(bool val)
 	{
 		this._isShown = val;
-		// The previous fade is not stopped, so two quick flips run two coroutines that fight over
-		// alpha.
+		// A fade still running is stopped, and the new one starts from the current alpha.
+		StopAllCoroutines ();
 		StartCoroutine (FadeCoroutine(_isShown));		
 	}
 
@@ -87,10 +87,10 @@ public class CanvasFader : MonoBehaviour
 		float weight = 0f;
 		float min, max;
 		if (show == true) {
-			min = 0;
+			min = TheCanvasGroup.alpha;
 			max = 1;
 		} else {
-			min = 1;
+			min = TheCanvasGroup.alpha;
 			max = 0;
 		}
 		

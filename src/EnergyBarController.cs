@@ -73,6 +73,9 @@ public class EnergyBarController : MonoBehaviour {
 	
 	public void HideImmediate(bool asTerminate)
 	{
+		// A fade still running would show the bar again.
+		StopAllCoroutines();
+		_busy = false;
 		SetAlpha(0f);
 		_isShown = false;
 		_terminated = asTerminate;

@@ -25,6 +25,7 @@ namespace midafen.braneria.ClimberGame
 					Rigidbody rb = item.GetComponent<Rigidbody>();
 					if (rb != null) {
 						rb.velocity = Vector3.zero;
+						rb.angularVelocity = Vector3.zero;
 						// Resetting the rotation lets a reused object start upright again instead
 						// of at its last tumbled orientation.
 						rb.rotation = Quaternion.identity;

@@ -185,6 +185,8 @@ namespace midafen.braneria.ClimberGame
         IEnumerator MusicSwitchHelperCoroutine(MusicType type, float delay)
         {
             yield return new WaitForSeconds(delay);
+            // A music chosen since (silence too) supersedes this one.
+            if (type != _nextMusicType) yield break;
             // Starts the target first, then stops the rest, so the chosen music never goes silent
             // between the two calls.
             PlayMultiAudioSource(type);

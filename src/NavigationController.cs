@@ -514,13 +514,12 @@ namespace midafen.braneria.ClimberGame
             {
                 // stop record, while pausing check timeout at the same time
                 VideoCapture.StopRecording();
-                // Waits up to about five seconds for recording to stop. Time.deltaTime is only a
-                // frame time, not the 0.2 s waited, so the real wait can be much longer.
+                // Waits up to about five seconds for recording to stop, in steps of 0.2 s.
                 float video_timeout = 5f;
                 while (VideoCapture.IsRecording() && video_timeout > 0)
                 {
                     yield return new WaitForSeconds(0.2f);
-                    video_timeout -= Time.deltaTime;
+                    video_timeout -= 0.2f;
                 }
                 // wait after stop recording to avoid CaptureMediaStreamAsync error
                 yield return new WaitForEndOfFrame();

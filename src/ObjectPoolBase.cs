@@ -53,7 +53,10 @@ namespace midafen.braneria.ClimberGame
 		
 		void Start ()
 		{
-			Initialize ();
+			// Pool may already have been built by an earlier access.
+			if (_pool == null) {
+				Initialize ();
+			}
 		}
 		
 		void Initialize ()
@@ -115,8 +118,8 @@ namespace midafen.braneria.ClimberGame
 		void Update ()
 		{
 			if (debugMe == true) {
-				// Pool.Count() counts every pooled item, active or not.
-				dbgAvailableInstance = Pool.Count();
+				// Pool.Count() counts every pooled item, active or not; no pool counts as none.
+				dbgAvailableInstance = Pool?.Count() ?? 0;
 			}
 		}
 		

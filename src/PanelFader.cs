@@ -61,6 +61,8 @@ namespace midafen.braneria.ClimberGame
 
         private void SwitchVisibility(bool val)
         {
+            // A fade still running is stopped; the new one starts from the current color.
+            StopAllCoroutines();
             StartCoroutine(FadeCoroutine(val));
             // The flag changes as soon as a fade starts, so a Flip during a fade targets the
             // opposite of the newest request.

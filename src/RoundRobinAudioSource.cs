@@ -56,9 +56,7 @@ namespace midafen.braneria.ClimberGame
 
 		public void PlayOnceRoundRobinAt(int index)
 		{
-            // Reads _RRindex, not the index argument, so the clip played always comes from the
-            // rotation.
-            AudioClip clip = clips[_RRindex];
+            AudioClip clip = clips[index];
             PlayOnceWithClip(clip);
 		}
 

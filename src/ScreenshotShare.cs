@@ -32,8 +32,10 @@ namespace midafen.braneria.ClimberGame
 		void OnDestroy ()
 		{
 		
-			if (_maker != null) {
-				_maker.OnScreenCaptureReady -= CaptureAndShareHandler;
+			// Its own maker: the static one may be a later instance's.
+			var maker = GetComponent<ScreenshotMaker> ();
+			if (maker != null) {
+				maker.OnScreenCaptureReady -= CaptureAndShareHandler;
 			}
 					
 		} // End of OnDestroy()

@@ -33,8 +33,8 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
     BoxCollider _boxCollider;
 
     /// <summary>
-    /// A pending change must last this long before it is applied. It only accumulates within one
-    /// poll, because _cumTime is reset at the end of every loop pass.
+    /// A pending change must last this long before it is applied. It accumulates over the polls
+    /// while the change stays pending, and is reset once it is applied or no longer pending.
     /// </summary>
     private float _switchDump = 0.3f;
     /// <summary>
@@ -67,8 +67,8 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
     }
 
     /// <summary>
-    /// Suspending drops any pending enter value and disables the collider, so no trigger events
-    /// arrive until resumed.
+    /// Suspending sets the pending type to the exit value (an INVALID one keeps it) and disables the
+    /// collider, so no trigger events arrive until resumed.
     /// </summary>
     public void Suspend(bool b)
     {
@@ -76,8 +76,9 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
 
         if (_suspended)
         {
-            _nextMusicType = musicTypeOnExit;
-            _nextSFXType = sfxMixerOnExit;
+            // As on exit, an INVALID exit value leaves the pending type as it was.
+            if (musicTypeOnExit != MusicSnapshotsController.MusicType.INVALID) _nextMusicType = musicTypeOnExit;
+            if (sfxMixerOnExit != ClimberGame.SFXSnapshotsController.SFXSnapshotType.INVALID) _nextSFXType = sfxMixerOnExit;
             _boxCollider.enabled = false;
         }
         else
@@ -129,9 +130,8 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
 
             if (prevType != _nextMusicType)
             {
-                // Adds one frame's deltaTime per 0.1 s poll, so at 60 fps about 0.017 is added; it
-                // only reaches 0.3 if a single frame is that long.
-                _cumTime += Time.deltaTime;
+                // Adds the poll interval, so the switch follows after 0.3 s of the same pending type.
+                _cumTime += _switchPoll;
                 if (_cumTime < _switchDump) continue; //await dumping time to switch
 
                 MusicSnapshotsController.ChooseMusic(_nextMusicType);
@@ -155,7 +155,7 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
 
             if (prevType != _nextSFXType)
             {
-                _cumTime += Time.deltaTime;
+                _cumTime += _switchPoll;
                 if (_cumTime < _switchDump) continue; //await dumping time to switch
 
                 ClimberGame.SFXSnapshotsController.ChooseSFXLoop(_nextSFXType);

@@ -40,6 +40,15 @@ namespace midafen.braneria.ClimberGame
         }
 
 
+        void OnDestroy()
+        {
+            // The events are static, so the handlers of a destroyed component must leave them.
+            ISN_ReplayKit.ActionRecordStarted -= HandleActionRecordStarted;
+            ISN_ReplayKit.ActionRecordStoped -= HandleActionRecordStoped;
+            ISN_ReplayKit.ActionShareDialogFinished -= HandleActionShareDialogFinished;
+        }
+
+
         void Update()
         {
             // Polled every frame. The flag is cleared first, so the dialog is requested once per

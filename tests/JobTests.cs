@@ -194,8 +194,9 @@ namespace Tests
             Assert.True(Playing("Music IDLE track"));
             Assert.False(Playing("Music CHASE track"));
             Obj("MusicZone").transform.position = Climber.headBone.transform.position;
-            Do("wait 2");
+            Do("wait 0.5"); // the zone's switch follows 0.3 s after entering it
             Assert.Equal("CHASE", Snapshot("MusicMixer"));
+            Do("wait 1.5");
             Assert.True(Playing("Music CHASE track"));
             Assert.False(Playing("Music IDLE track"));
             Do("tap buttonPause", "wait 1", "tap toggleMusic", "tap buttonResume", "wait 0.5");
@@ -239,7 +240,9 @@ namespace Tests
             Assert.False(Obj("buttonMic").GetComponent<Button>().interactable);
             Do("tap buttonVideoShare");
             Assert.True(Obj("buttonMic").GetComponent<Button>().interactable);
-            Do("tap buttonResume", "wait 1");
+            // Only this scene's VideoCapture answers: the level select's left the events.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(G.Execute("tap buttonResume"), "Record was successfully started"));
+            Do("wait 1");
             Assert.True(ISN_ReplayKit.Instance.IsRecording);
             Assert.True(One<PointerHighlighter>().enableHighlight);
             var rec = Obj("recIndicator").GetComponent<Image>().color;

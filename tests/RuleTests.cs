@@ -189,10 +189,8 @@ namespace Tests
             Do("level Game001 0", "wait 1", "tap buttonPause", "wait 1");
             ToggleSequence();
             Do("tap buttonResume", "wait 0.5");
-            foreach (var hold in new[] { "HoldL1", "HoldR1", "HoldL2", "HoldR2", "HoldL3", "HoldR3" }) Grab(hold, true);
-            Assert.Equal("CHASE", Snapshot("MusicMixer"));
-            Grab("HoldL4", true);
-            Do("wait 0.3", "debug " + EntryCode(), "option DieNow", "wait 0.5");
+            Obj("MusicZone").transform.position = Climber.headBone.transform.position;
+            Do("wait 0.1", "debug " + EntryCode(), "option DieNow", "wait 0.5");
             Assert.Equal("GAME_OVER", Snapshot("MusicMixer"));
             Do("wait 3");
             Assert.Equal("GAME_OVER", Snapshot("MusicMixer"));

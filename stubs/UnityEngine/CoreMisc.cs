@@ -1,8 +1,9 @@
-// Stand-in for the engine: Application, scenes, PlayerPrefs, Debug and Screen.
+// Stand-in for the engine: Application, scenes, resources, PlayerPrefs, Debug and Screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using UnityEngine.SceneManagement;
 
@@ -68,6 +69,12 @@ namespace UnityEngine
 
         // Like quitting: what is in memory is written, and read back lazily next time.
         internal static void InternalUnload() { if (data != null) Save(); data = null; }
+    }
+
+    public static class Resources
+    {
+        // No assets here: the loaded objects, inactive ones too.
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.HostAll<T>().ToArray();
     }
 }
 

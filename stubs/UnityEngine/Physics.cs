@@ -16,6 +16,7 @@ namespace UnityEngine
         public float angularDrag = 0.05f;
         Vector3 _velocity;
         public Vector3 velocity { get => _velocity; set => _velocity = value; }
+        public Vector3 angularVelocity;
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
     }
 

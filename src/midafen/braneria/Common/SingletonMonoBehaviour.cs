@@ -36,8 +36,8 @@ namespace midafen.braneria.Common
 		{
 			get
 			{
-				// After any instance has been destroyed this always returns null, which stops a
-				// new object being made while the game quits.
+				// Once the application quits this always returns null, which stops a new object
+				// being made while the game quits.
 				if (applicationIsQuitting)
 				{
 					Debug.LogWarning("SingletonMonoBehaviour: Instance '" + typeof(T) +
@@ -132,10 +132,10 @@ namespace midafen.braneria.Common
 		private static bool applicationIsQuitting = false;
 
 		/// <summary>
-		/// Any destroyed instance sets the flag, including duplicates and scene unloads, not just
-		/// quitting.
+		/// Set only when the application quits; a duplicate destroying itself or a scene unload
+		/// leaves it clear.
 		/// </summary>
-		public void OnDestroy()
+		public void OnApplicationQuit()
 		{
 			applicationIsQuitting = true;
 		}
