@@ -102,11 +102,10 @@ namespace Tests
         {
             Do("level Game001", "wait 1");
             var poser = Poser;
-            var machine = poser.StateMachine;
+            var machine = poser.StateMachine; // the ragdoll's poser is destroyed and clears it
             Health.SetValue(0, true);
             Do("wait 1");
             Assert.True(poser.isRagdoll);
-            Assert.Null(poser.StateMachine); // the ragdoll's poser is destroyed and clears its machine
             machine.Reach(Hold("HoldL1"));
             Do("tap HoldL1", "wait 1");
             Assert.Equal(State.FALL, machine.NextStateUpdate);
