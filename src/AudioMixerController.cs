@@ -15,45 +15,45 @@ namespace midafen.braneria.ClimberGame
 	{
 	    public override void OnInspectorGUI()
 	    {
-	        AudioMixerController test = (AudioMixerController)target;
+	        AudioMixerController controller = (AudioMixerController)target;
 	    
 	        DrawDefaultInspector();
 	
 	        if (GUILayout.Button("Mute All"))
 	        {
-	            test.MasterVolumeMute(AudioMixerController.SMOOTH_IMMEDIATE);
+	            controller.MasterVolumeMute(AudioMixerController.SMOOTH_IMMEDIATE);
 	        }
 	        if (GUILayout.Button("Reset Vol All"))
 	        {
-	            test.MasterVolumeReset(AudioMixerController.SMOOTH_IMMEDIATE);
+	            controller.MasterVolumeReset(AudioMixerController.SMOOTH_IMMEDIATE);
 	        }
 	        if (GUILayout.Button("BGM Off 10"))
 	        {
-	            test.snapshotBGMOff10.TransitionTo(.01f);
+	            controller.snapshotBGMOff10.TransitionTo(.01f);
 	        }
 	        if (GUILayout.Button("SFX Off 01"))
 	        {
-	            test.snapshotSFXOff01.TransitionTo(.01f);
+	            controller.snapshotSFXOff01.TransitionTo(.01f);
 	        }
 	        if (GUILayout.Button("All On 11"))
 	        {
-	            test.snapshotAllOn11.TransitionTo(.01f);
+	            controller.snapshotAllOn11.TransitionTo(.01f);
 	        }
 	        if (GUILayout.Button("Mute BGM 10 Smooth"))
 	        {
-	            test.MusicVolumeMute(AudioMixerController.SMOOTH_SLOW);
+	            controller.MusicVolumeMute(AudioMixerController.SMOOTH_SLOW);
 	        }
 	        if (GUILayout.Button("Mute BGM 10 Fast"))
 	        {
-	            test.MusicVolumeMute(AudioMixerController.SMOOTH_MEDIUM);
+	            controller.MusicVolumeMute(AudioMixerController.SMOOTH_MEDIUM);
 	        }
 	        if (GUILayout.Button("Mute BGM 10 Immediately"))
 	        {
-	            test.MusicVolumeMute(AudioMixerController.SMOOTH_IMMEDIATE);
+	            controller.MusicVolumeMute(AudioMixerController.SMOOTH_IMMEDIATE);
 	        }
 	        if (GUILayout.Button("Reset BGM 11 Immediately"))
 	        {
-	            test.MusicVolumeReset();
+	            controller.MusicVolumeReset();
 	        }
 	    }
 	}

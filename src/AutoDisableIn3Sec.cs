@@ -8,21 +8,21 @@ namespace midafen.braneria.ClimberGame
 	/// </summary>
 	public class AutoDisableIn3Sec : AutoDisableObjBase
 	{
-		private bool _doIt = false;
+		private bool _restartRequested = false;
 		private float _timeToDestroy = 3f;
 
 		public void Restart()
 		{
-			_doIt = true;
+			_restartRequested = true;
 		}
 
 		void Update()
 		{
 			// Starting the coroutine here rather than inside Restart means it also runs when
 			// Restart was called while the object was still inactive.
-			if (_doIt == true) {
+			if (_restartRequested == true) {
 				StartCoroutine(AutoDestoryCoroutine(_timeToDestroy));
-				_doIt = false;
+				_restartRequested = false;
 			}
 		}
 	}

@@ -85,20 +85,20 @@ public class CanvasFader : MonoBehaviour
 	IEnumerator FadeCoroutine(bool show)
 	{
 		float weight = 0f;
-		float min, max;
+		float startAlpha, endAlpha;
 		if (show == true) {
-			min = TheCanvasGroup.alpha;
-			max = 1;
+			startAlpha = TheCanvasGroup.alpha;
+			endAlpha = 1;
 		} else {
-			min = TheCanvasGroup.alpha;
-			max = 0;
+			startAlpha = TheCanvasGroup.alpha;
+			endAlpha = 0;
 		}
 		
 		// The loop runs until the weight passes 1; Mathf.Lerp clamps, so the final alpha is exact.
 		// At 0.25 the fade takes about four seconds.
 		while (weight <= 1f) {				
 			weight += Time.deltaTime * smooth;
-			TheCanvasGroup.alpha = Mathf.Lerp (min, max, weight);
+			TheCanvasGroup.alpha = Mathf.Lerp (startAlpha, endAlpha, weight);
 			yield return null;
 		}
 	}

@@ -95,10 +95,10 @@ namespace midafen.braneria.ClimberGame
 
 	public class FootEffector : AttachingEffector{
 	
-		public FootEffector(IKEffector effector, GameObject foot, Transform attachment, int slicedIndex) 
-			: base(effector, foot, attachment, slicedIndex) {
+		public FootEffector(IKEffector effector, GameObject foot, Transform attachment, int mask) 
+			: base(effector, foot, attachment, mask) {
 
-			bodyPartMask = slicedIndex;
+			bodyPartMask = mask;
 		}
 	
 	}
@@ -124,11 +124,11 @@ namespace midafen.braneria.ClimberGame
 		public float clavicleRollVerticalDeltaMin = -18f;
 		public float clavicleRollVerticalDeltaMax = 30f;
 
-		public HandEffector(IKEffector effector, GameObject hand, Transform attachment, GameObject shoulder, int slicedIndex) 
-				: base(effector, hand, attachment, slicedIndex) {
+		public HandEffector(IKEffector effector, GameObject hand, Transform attachment, GameObject shoulder, int mask) 
+				: base(effector, hand, attachment, mask) {
 			
 			this.clavicleBone = shoulder;
-			bodyPartMask = slicedIndex;
+			bodyPartMask = mask;
 			clavicleOrigLocalRot = new Quaternion(clavicleBone.transform.localRotation.x, 
 			                                      clavicleBone.transform.localRotation.y, 
 			                                      clavicleBone.transform.localRotation.z, 
@@ -200,10 +200,10 @@ namespace midafen.braneria.ClimberGame
 
 	public class HipEffector : AttachingEffector {
 
-		public HipEffector(IKEffector effector, GameObject hip, Transform attachment, int slicedIndex) 
-			: base(effector, hip, attachment, slicedIndex) {
+		public HipEffector(IKEffector effector, GameObject hip, Transform attachment, int mask) 
+			: base(effector, hip, attachment, mask) {
 
-			bodyPartMask = slicedIndex;
+			bodyPartMask = mask;
 		}
 	}
 }

@@ -542,7 +542,7 @@ namespace midafen.braneria.ClimberGame
                             hand:         leftHandBone.gameObject,
                             attachment:   leftHandAttachement.transform,
                             shoulder:     leftClavicleBone.gameObject, // Fix wierd wrist rotation when the character's wrist bends 
-                            slicedIndex:  ClimberPoser.MASK_LEFT_HAND
+                            mask:         ClimberPoser.MASK_LEFT_HAND
                 );
             _rightHandEffector = new HandEffector
                 (
@@ -550,28 +550,28 @@ namespace midafen.braneria.ClimberGame
                             hand:          rightHandBone.gameObject,
                             attachment:    rightHandAttachement.transform,
                             shoulder:      rightClavicleBone.gameObject,  // Fix wierd wrist rotation when the character's wrist bends
-                            slicedIndex:   ClimberPoser.MASK_RIGHT_HAND
+                            mask:          ClimberPoser.MASK_RIGHT_HAND
                 );
             _leftFootEffector = new FootEffector
                 (
                             effector:     _fbik.solver.leftFootEffector,
                             foot:         leftFootBone.gameObject,
                             attachment:   leftFootAttachement.transform,
-                            slicedIndex:  ClimberPoser.MASK_LEFT_FOOT
+                            mask:         ClimberPoser.MASK_LEFT_FOOT
                 );
             _rightFootEffector = new FootEffector
                 (
                             effector:     _fbik.solver.rightFootEffector,
                             foot:         rightFootBone.gameObject,
                             attachment:   rightFootAttachement.transform,
-                            slicedIndex:  ClimberPoser.MASK_RIGHT_FOOT
+                            mask:         ClimberPoser.MASK_RIGHT_FOOT
                 );
             _hipEffector = new HipEffector
                 (
                             effector:    _fbik.solver.bodyEffector,
                             hip:         hipBone.gameObject,
                             attachment:  null,
-                            slicedIndex: ClimberPoser.MASK_HIP
+                            mask:        ClimberPoser.MASK_HIP
                 );         
         }
 

@@ -100,9 +100,9 @@ namespace midafen.braneria.ClimberGame
         /// </summary>
         public void SetAlpha(float alpha)
         {
-            foreach (var i in CanvasGroups)
+            foreach (var canvasGroup in CanvasGroups)
             {
-                i.alpha = alpha;
+                canvasGroup.alpha = alpha;
             }
         }
     }

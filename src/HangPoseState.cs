@@ -328,14 +328,14 @@ namespace midafen.braneria.ClimberGame
 		/// <summary>
 		/// select 2 different holds from holdCandidates1 and holdCandidates2
 		/// </summary>
-		private void FootHolds(HoldController[] holdLeftCandidates1, out HoldController holdChosen1, HoldController[] holdLeftCandidates2, out HoldController holdChosen2)
+		private void FootHolds(HoldController[] holdCandidates1, out HoldController holdChosen1, HoldController[] holdCandidates2, out HoldController holdChosen2)
 		{
 			// The first list's first entry, or null when it is empty. Both arrays must be
 			// non-null.
-			holdChosen1 = (holdLeftCandidates1.Length > 0) ? holdLeftCandidates1[0] : null;
+			holdChosen1 = (holdCandidates1.Length > 0) ? holdCandidates1[0] : null;
 			
 			holdChosen2 = null;
-			foreach(var h in holdLeftCandidates2)
+			foreach(var h in holdCandidates2)
 			{
 				if(h != holdChosen1)
 				{

@@ -59,8 +59,8 @@ public class HealthManager : MonoBehaviour
 	{
 		// Linear from min speed at zero health to max speed at the threshold. Example: range 0.6,
 		// health 10 of threshold 20 gives 0.6 * 0.5 + 0.4 = 0.7.
-		float a = _heartBeatSpeedRange * ( healthValue / _hearbeatThreshold ) + HeartBeatSFXController.HEARTBEAT_SPEED_MIN;
-		return Mathf.Clamp(a, HeartBeatSFXController.HEARTBEAT_SPEED_MIN, HeartBeatSFXController.HEARTBEAT_SPEED_MAX);
+		float speed = _heartBeatSpeedRange * ( healthValue / _hearbeatThreshold ) + HeartBeatSFXController.HEARTBEAT_SPEED_MIN;
+		return Mathf.Clamp(speed, HeartBeatSFXController.HEARTBEAT_SPEED_MIN, HeartBeatSFXController.HEARTBEAT_SPEED_MAX);
 	}
 	
 	public int Value 

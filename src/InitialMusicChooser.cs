@@ -13,7 +13,7 @@ namespace midafen.braneria.ClimberGame {
         private float _waitPollInterval = 0.2f;
 		private float _waitForceTimeout = 90.0f; // 90sec.
 
-		private bool _renameDone = false;
+		private bool _resetDone = false;
 
         void Start ()
 		{
@@ -24,10 +24,10 @@ namespace midafen.braneria.ClimberGame {
 		{
 			// Runs once per component, the first frame the user is engaged, clearing any music
 			// volume override so the mixer's own value applies again.
-			if (!_renameDone)
+			if (!_resetDone)
 			{
 				if (UserEngagement.UserEngaged) {
-					_renameDone = true;
+					_resetDone = true;
 					AudioMixerController.SingletonAcrossScenesInstance.MusicVolumeReset();
 				}
 			}

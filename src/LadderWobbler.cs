@@ -93,10 +93,10 @@ namespace midafen.braneria.ClimberGame
 			
 			// Sin() returns value in [-1, 1]
 			// Convert it to [0, 1]
-			var dt = (Mathf.Sin(Time.time * _currentSpeed * Mathf.PI * smooth) + 1)/2f;
+			var t = (Mathf.Sin(Time.time * _currentSpeed * Mathf.PI * smooth) + 1)/2f;
 
 			// wobbling
-			transform.eulerAngles = Vector3.Lerp (_leftAngle, _rightAngle, dt);
+			transform.eulerAngles = Vector3.Lerp (_leftAngle, _rightAngle, t);
 		}
 
 		public bool IsInUse()

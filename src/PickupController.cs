@@ -84,13 +84,13 @@ namespace midafen.braneria.ClimberGame
 
 			// and particles
 			if (_particlEffectPool != null) {
-				var ps = _particlEffectPool.NextAutoDisable();
-				ps.transform.position = this.transform.position + effectOffset;
-				ps.SetActive(true);
-				var pa = ps.GetComponentInChildren<ParticleSystem>();
+				var effect = _particlEffectPool.NextAutoDisable();
+				effect.transform.position = this.transform.position + effectOffset;
+				effect.SetActive(true);
+				var particles = effect.GetComponentInChildren<ParticleSystem>();
 				// Emission is enabled again, since a reused effect may have had it turned off.
-				pa.enableEmission = true;
-				pa.Play(true);				
+				particles.enableEmission = true;
+				particles.Play(true);				
 			}
 		}
 	}

@@ -30,7 +30,7 @@ namespace midafen.braneria.ClimberGame
                 { Type.RAIN_HEAVY, rainHeavy },
 				{ Type.WIND, wind },
             };
-			string string_new = string.Empty;
+			string missingNames = string.Empty;
             foreach (Type key in _dict.Keys)
             {
                 // INVALID is never a key here, so this skip never runs.
@@ -40,13 +40,13 @@ namespace midafen.braneria.ClimberGame
                 _dict.TryGetValue(key, out value);
                 if (value == null)
                 {
-                    string_new += key + ", ";
+                    missingNames += key + ", ";
                     Debug.LogError(ClimberUtils.Txt("audio loop sources \"" + key + "\" is null. Set it in editor."));
                 }
             }
-            // string_new collects the missing names; it is non-empty only when some source is
+            // missingNames collects the missing names; it is non-empty only when some source is
             // unset.
-            ClimberUtils.AssertOnTrue(!string.IsNullOrEmpty(string_new), "one or more audio sources not set (" + string_new + ")", this);
+            ClimberUtils.AssertOnTrue(!string.IsNullOrEmpty(missingNames), "one or more audio sources not set (" + missingNames + ")", this);
         }
 
         void Update()

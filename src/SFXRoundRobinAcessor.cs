@@ -38,24 +38,24 @@ namespace midafen.braneria.ClimberGame
                 { Type.WOOD_SQUEAK, woodSqueak },
                 { Type.STONE_CRACKLING, stoneCrackling },
             };
-			string string_new = string.Empty;
+			string missingNames = string.Empty;
 			foreach (Type key in _dict.Keys)
             {
 				if (key == Type.INVALID)
 					continue;
                 RoundRobinAudioSource value;
                 _dict.TryGetValue(key, out value);
-                // Unset fields are logged one by one and also added to string_new for the assert
+                // Unset fields are logged one by one and also added to missingNames for the assert
                 // below.
                 if (value == null)
                 {
-                    string_new += key + ", ";
+                    missingNames += key + ", ";
                     Debug.LogError(ClimberUtils.Txt("audio round robin sources \"" + key + "\" is null. Set it in editor."));
                 }
             }
-            // Checks that string_new is non-empty, which happens only when at least one source is
+            // Checks that missingNames is non-empty, which happens only when at least one source is
             // missing.
-            ClimberUtils.AssertOnTrue(!string.IsNullOrEmpty(string_new), "one or more audio sources not set (" + string_new + ")", this);
+            ClimberUtils.AssertOnTrue(!string.IsNullOrEmpty(missingNames), "one or more audio sources not set (" + missingNames + ")", this);
         }
 
         void Update()

@@ -59,7 +59,7 @@ namespace midafen.braneria.ClimberGame
                 { Type.SPIDER_BITE, spiderBite },
                 { Type.HEART_BEAT, heartBeatSingle },
             };
-			string string_new = string.Empty;
+			string missingNames = string.Empty;
 			// Loops over all keys; INVALID is never added, so its skip is only a guard.
 			foreach (Type key in _dict.Keys)
             {
@@ -67,15 +67,15 @@ namespace midafen.braneria.ClimberGame
 					continue;
                 AudioSource value;
                 _dict.TryGetValue(key, out value);
-                // A null source is logged and its name added to string_new.
+                // A null source is logged and its name added to missingNames.
                 if (value == null)
                 {
-                    string_new += key + ", ";
+                    missingNames += key + ", ";
                     Debug.LogError(ClimberUtils.Txt("audio single shot sources \"" + key + "\" is null. Set it in editor."));
                 }
             }
             // Asserts on the joined missing names; nothing is reported when every field is set.
-            ClimberUtils.AssertOnTrue(!string.IsNullOrEmpty(string_new), "one or more audio sources not set (" + string_new + ")", this);
+            ClimberUtils.AssertOnTrue(!string.IsNullOrEmpty(missingNames), "one or more audio sources not set (" + missingNames + ")", this);
         }
 
         void Update()

@@ -99,8 +99,8 @@ public class SROptions
 
 		// Does nothing when the game controller tag is not found, for example outside a game
 		// scene.
-		int moveAmount = 25;
-		Ammo.Increase(moveAmount);
+		int ammoAmount = 25;
+		Ammo.Increase(ammoAmount);
 	}
 
 	// category specified explicitly
@@ -247,8 +247,8 @@ public class SROptions
 				return null;
 			}
 
-			var pos = GameController.GetComponent<ClimberPoserAccessor>().poser;
-			return pos.climber;
+			var poser = GameController.GetComponent<ClimberPoserAccessor>().poser;
+			return poser.climber;
 		}
 	}
 

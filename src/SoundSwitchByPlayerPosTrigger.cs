@@ -70,9 +70,9 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
     /// Suspending sets the pending type to the exit value (an INVALID one keeps it) and disables the
     /// collider, so no trigger events arrive until resumed.
     /// </summary>
-    public void Suspend(bool b)
+    public void Suspend(bool suspend)
     {
-        _suspended = b;
+        _suspended = suspend;
 
         if (_suspended)
         {
@@ -119,7 +119,7 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
 
     IEnumerator SlowMusicSwitchHelperCoroutine()
     {
-        float _cumTime = 0f;
+        float cumTime = 0f;
         MusicSnapshotsController.MusicType prevType = _nextMusicType;
 
         for (;;)
@@ -131,22 +131,22 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
             if (prevType != _nextMusicType)
             {
                 // Adds the poll interval, so the switch follows after 0.3 s of the same pending type.
-                _cumTime += _switchPoll;
-                if (_cumTime < _switchDump) continue; //await dumping time to switch
+                cumTime += _switchPoll;
+                if (cumTime < _switchDump) continue; //await dumping time to switch
 
                 MusicSnapshotsController.ChooseMusic(_nextMusicType);
                 prevType = _nextMusicType;
-                _cumTime = 0f;
+                cumTime = 0f;
             }
 
             // Runs after both branches, including after a switch is applied.
-            _cumTime = 0f;
+            cumTime = 0f;
         }
     }
 
     IEnumerator SlowSFXSwitchHelperCoroutine()
     {
-        float _cumTime = 0f;
+        float cumTime = 0f;
         ClimberGame.SFXSnapshotsController.SFXSnapshotType prevType = _nextSFXType;
 
         for (;;)
@@ -155,15 +155,15 @@ public class SoundSwitchByPlayerPosTrigger : MonoBehaviour
 
             if (prevType != _nextSFXType)
             {
-                _cumTime += _switchPoll;
-                if (_cumTime < _switchDump) continue; //await dumping time to switch
+                cumTime += _switchPoll;
+                if (cumTime < _switchDump) continue; //await dumping time to switch
 
                 ClimberGame.SFXSnapshotsController.ChooseSFXLoop(_nextSFXType);
                 prevType = _nextSFXType;
-                _cumTime = 0f;
+                cumTime = 0f;
             }
 
-            _cumTime = 0f;
+            cumTime = 0f;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace midafen.braneria.ClimberGame
 		public bool showHint;
 
 		float _defaultPosition = 0.5f;
-		float _minInterval = 8.0f;
+		float _defaultInterval = 8.0f;
 
 		StoneDropper _stoneDropper = null;
 
@@ -39,7 +39,7 @@ namespace midafen.braneria.ClimberGame
 				_unlimited = true;
 			}
 			if (interval == 0f) {
-				interval = _minInterval;
+				interval = _defaultInterval;
 			}
 			if (position == 0f) {
 				position = _defaultPosition;

@@ -7,15 +7,15 @@ namespace midafen.braneria.ClimberGame
 
     public class VideoCaptureStarter : MonoBehaviour
     {
-        private bool _doIt;
+        private bool _startCapture;
         private float _delay = 0.5f;
 
 
         void Update()
         {
-            if (_doIt) {
+            if (_startCapture) {
                 // Cleared first so the capture start runs once per scene load.
-                _doIt = false;
+                _startCapture = false;
                 NavigationController.VideoCaptureStartAsNeeded();
             }
         }
@@ -32,7 +32,7 @@ namespace midafen.braneria.ClimberGame
         private IEnumerator CallVideoCaptureCoroutine()
         {
             yield return new WaitForSeconds(_delay);
-            _doIt = true;
+            _startCapture = true;
         }
     }
 }
