@@ -126,7 +126,7 @@ public class EnergyBarController : MonoBehaviour {
 			weight += Time.deltaTime * _fadeSmooth;
 			// Lerps from the current opacity rather than a fixed start, so each frame eases the
 			// rest of the way; at fade speed 2 the loop ends in about half a second.
-			var opacity = Mathf.Lerp(energyBarBase.opacity, 1f, (float) weight);
+			var opacity = Mathf.Lerp(energyBarBase.opacity, 1f, weight);
 			
 			SetAlpha( opacity );
 			yield return null;
@@ -148,7 +148,7 @@ public class EnergyBarController : MonoBehaviour {
 		
 		for (float weight = 0f; weight < 1f; ) {
 			weight += Time.deltaTime * _fadeSmooth;
-			var opacity = Mathf.Lerp(energyBarBase.opacity, 0f, (float) weight);
+			var opacity = Mathf.Lerp(energyBarBase.opacity, 0f, weight);
 			
 			SetAlpha( opacity );
 			yield return null;

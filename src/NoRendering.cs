@@ -20,14 +20,14 @@ namespace midafen.braneria.ClimberGame
 					break;
 				}
 				
-				MeshRenderer meshRenderer = GetComponent<MeshRenderer>() as MeshRenderer;
+				MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
 				if(meshRenderer != null)
 				{
 					meshRenderer.enabled = false;
 					break;
 				}
 				
-				SkinnedMeshRenderer skinnedMeshRenderer = GetComponent<SkinnedMeshRenderer>() as SkinnedMeshRenderer;
+				SkinnedMeshRenderer skinnedMeshRenderer = GetComponent<SkinnedMeshRenderer>();
 				if(skinnedMeshRenderer != null)
 				{
 					skinnedMeshRenderer.enabled = false;
