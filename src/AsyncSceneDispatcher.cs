@@ -13,8 +13,7 @@ namespace midafen.braneria.ClimberGame
 			MusicSnapshotsController.ChooseMusic(MusicSnapshotsController.MusicType.SILENCE);
 			// The destination scene name comes from the arguments passed through Mad Level
 			// Manager.
-			var nameDest = ClimberUtils.MadLevelGetArgName();
-			MadLevelManager.MadLevel.LoadLevelByNameAsync (nameDest);
+			MadLevelManager.MadLevel.LoadLevelByNameAsync (ClimberUtils.MadLevelGetArgName());
 		}
 	}
 

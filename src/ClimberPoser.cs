@@ -378,12 +378,10 @@ namespace midafen.braneria.ClimberGame
 
         public Pose GetCurrentPose()
         {
-            Pose pose =
-                new Pose(climber.leftHandAttachement.transform.position,
-                         climber.rightHandAttachement.transform.position,
-                         climber.leftFootAttachement.transform.position,
-                         climber.rightFootAttachement.transform.position);
-            return pose;
+            return new Pose(climber.leftHandAttachement.transform.position,
+                            climber.rightHandAttachement.transform.position,
+                            climber.leftFootAttachement.transform.position,
+                            climber.rightFootAttachement.transform.position);
         }
 
         public void SetPose(Pose pose, int mask)
@@ -803,7 +801,7 @@ namespace midafen.braneria.ClimberGame
         /// Clear all flags
         /// </summary>
         /// <param name="flag"></param>
-        private void UnsetHandFlagHelper(ref int flag)
+        private void UnsetAllFlagsHelper(ref int flag)
         {
             // Clears every bit, not only the hand bits.
             flag = 0;
@@ -830,7 +828,7 @@ namespace midafen.braneria.ClimberGame
         }
         public void UnsetAllTransitioningFlags()
         {
-            UnsetHandFlagHelper(ref _transitioningState);
+            UnsetAllFlagsHelper(ref _transitioningState);
         }
 
         /// <summary>

@@ -150,14 +150,12 @@ namespace midafen.braneria.ClimberGame
 
 		public static bool IsLevelChooserScene()
 		{
-			var levelNum = Application.loadedLevel;
-			return levelNum == 0;
+			return Application.loadedLevel == 0;
 		}
 
 		public static string MadLevelGetArgName()
 		{
-			var levelArg = MadLevelManager.MadLevel.arguments;
-			return levelArg;
+			return MadLevelManager.MadLevel.arguments;
 		}
 
 		/// <summary>
@@ -178,8 +176,7 @@ namespace midafen.braneria.ClimberGame
 
 		public static string MadLevelGetCurrentGameName()
 		{
-			var currGameName = MadLevelManager.MadLevel.currentLevelName;
-			return currGameName;
+			return MadLevelManager.MadLevel.currentLevelName;
 		}
 
 		public static string MadLevelGameNameToEnglishTitle(string name)
@@ -193,20 +190,17 @@ namespace midafen.braneria.ClimberGame
 		/// </summary>
 		public static string MadLevelGetSelectorNameFromGameName(string gameName)
 		{
-			var levelSelectorName = gameName.Replace("Game", "Level");
-			return levelSelectorName;
+			return gameName.Replace("Game", "Level");
 		}
 
 		public static string MadLevelGetCurrentSelectorName()
 		{
-			var gameName = MadLevelManager.MadLevel.currentLevelName;
-			return MadLevelGetSelectorNameFromGameName(gameName);
+			return MadLevelGetSelectorNameFromGameName(MadLevelManager.MadLevel.currentLevelName);
 		}
 
 		public static string MadLevelGetNextGameName()
 		{
-			var nextLevelName = MadLevelManager.MadLevel.GetNextLevelNameTo(MadLevelManager.MadLevel.currentLevelName);
-			return nextLevelName;
+			return MadLevelManager.MadLevel.GetNextLevelNameTo(MadLevelManager.MadLevel.currentLevelName);
 		}
 
 		public static bool MadLevelHasMoreGame()
@@ -337,21 +331,19 @@ namespace midafen.braneria.ClimberGame
 			{
 				if(child.name == "Text")
 				{
-					var btn = child.GetComponent<Text>();
-					btn.text = text;
+					child.GetComponent<Text>().text = text;
 					break;
 				}
 			}
 		}
 
-		public static void SetUIToggleText(Toggle button, string text)
+		public static void SetUIToggleText(Toggle toggle, string text)
 		{
-			foreach (Transform child in button.transform)
+			foreach (Transform child in toggle.transform)
 			{
 				if (child.name == "Label")
 				{
-					var btn = child.GetComponent<Text>();
-					btn.text = text;
+					child.GetComponent<Text>().text = text;
 					break;
 				}
 			}

@@ -20,10 +20,9 @@ namespace midafen.braneria.ClimberGame
             get {
                 if (_material == null) {
                     Renderer renderer = GetComponent<Renderer>();
-                    Component comp = renderer != null ? renderer : GetComponent<SkinnedMeshRenderer>();
                     // Renderer.material gives this object its own material copy, so the offset
                     // affects only this object.
-                    _material = ((Renderer) comp).material;
+                    _material = (renderer != null ? renderer : GetComponent<SkinnedMeshRenderer>()).material;
                 }
                 return _material;
             }

@@ -28,18 +28,16 @@ namespace midafen.braneria.ClimberGame
 		/// </summary>
 		public override List<IEnumerator> MakeParallelCoroutines()
 		{
-			List<IEnumerator> tList = new List<IEnumerator>();
-			
-			return tList;
+			return new List<IEnumerator>();
 		}
 		
 		public override List<IEnumerator> MakeSerialCoroutines()
 		{
-			List<IEnumerator> tList = new List<IEnumerator>();
+			List<IEnumerator> coroutines = new List<IEnumerator>();
 			
-			tList.Add(HelperDropCoroutine());
+			coroutines.Add(HelperDropCoroutine());
 			
-			return tList;
+			return coroutines;
 		}
 		
 		IEnumerator HelperDropCoroutine()

@@ -56,8 +56,7 @@ namespace midafen.braneria.ClimberGame
 
 		public void PlayOnceRoundRobinAt(int index)
 		{
-            AudioClip clip = clips[index];
-            PlayOnceWithClip(clip);
+            PlayOnceWithClip(clips[index]);
 		}
 
         public void PlayOnceWithClip(AudioClip clip)

@@ -105,8 +105,7 @@ namespace midafen.braneria.ClimberGame
 
 		void Start ()
 		{
-			GameObject gc =  GameObject.FindGameObjectWithTag (ClimberGameTags.GAME_CONTROLLER);
-			_ammo = gc.GetComponent<AmmoManager>();
+			_ammo = GameObject.FindGameObjectWithTag (ClimberGameTags.GAME_CONTROLLER).GetComponent<AmmoManager>();
 
 			_abortAll = false;
 			_clickedCautionEffects = new HashSet<GameObject> ();
@@ -159,9 +158,7 @@ namespace midafen.braneria.ClimberGame
 			float screenWidth = Vector3.Distance (screenTopLeft, screenTopRight);
 			float angleExt = AngleToRadians (90.0f - Camera.main.fieldOfView / 2.0f - camOrientationAngle);
 			float angleIn = AngleToRadians (camOrientationAngle);
-			float maxZAdjust = (screenWidth * Mathf.Sin (angleIn)) / Mathf.Sin (angleExt);
-
-			_maxZAdjust = maxZAdjust;
+			_maxZAdjust = (screenWidth * Mathf.Sin (angleIn)) / Mathf.Sin (angleExt);
 		}
 
 		float AngleToRadians (float angle)
@@ -403,10 +400,9 @@ namespace midafen.braneria.ClimberGame
 			GameObject obj = _stoneObjectPool.NextAutoDisableIn3Sec ();
 			obj.tag = ClimberGameTags.FALLING_OBJECT;
 			obj.transform.rotation = rot;
-			Vector3 pos0 =
+			obj.transform.position =
 				ClimberUtils.WorldFormScreenYPosition (pos, Screen.height)
 					+ Vector3.up * _stoneOffsetY;
-			obj.transform.position = pos0;
 			obj.SetActive (true);
 
 			GameObject dustEffect = DustEffectHelper (obj.transform.position);
