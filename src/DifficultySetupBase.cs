@@ -8,8 +8,8 @@ namespace midafen.braneria.ClimberGame
 	 * This class setup the game condition for each level.
 	 * You can modify game setting in this class instead of the scene objects.
 	 * You can have multiple setting.
-	 * Activate/deactive objects in this.gameLevelSettings.levelSpecificActivateObj and
-	 * this.gameLevelSettings.levelSpecificDeactivateObj after the initialization of scene.
+	 * Activate/deactive objects in this.gameLevelSettings.additionalActivateObjects and
+	 * this.gameLevelSettings.additionalDeactivateObjects after the initialization of scene.
 	 * Level difficulty is from level chooser.
 	 * currentDifficultyIndex is 0 initially.
 	 * This class must be first script to execute in each scene.
